@@ -1,0 +1,53 @@
+using UnityEngine;
+
+class HexagonRenderer
+{
+    private readonly Hexagon hex;
+    private readonly GameObject hexagonBase;
+
+    public HexagonRenderer(Hexagon h)
+    {
+        hexagonBase = h.gameObject;
+        if (hexagonBase.GetComponent<SpriteRenderer>() == null)
+        {
+            hexagonBase.AddComponent<SpriteRenderer>();
+        }
+
+        hex = h;
+        DrawBaseSprite();
+    }
+
+    private void DrawBaseSprite()
+    {
+        SpriteRenderer rnd = hexagonBase.GetComponent<SpriteRenderer>();
+
+        string spriteName = (int) hex.getType() + "_" + 1;
+        rnd.sprite = Resources.Load(spriteName, typeof(Sprite)) as Sprite;
+
+        if ((int) hex.getType() < 4)
+        {
+            rnd.sortingLayerName = "Hexagon";
+        }else if ((int) hex.getType() < 8)
+        {
+            rnd.sortingLayerName = "Enemy";
+        }
+        else
+        {
+            rnd.sortingLayerName = "Character";
+        }
+
+        if (hex.gameObject.GetComponentInChildren<TextMesh>() != null)
+        {
+            hex.gameObject.GetComponentInChildren<TextMesh>().text = string.Empty;
+        }
+
+        if ((int) hex.getType() >= 4 && (int) hex.getType() <= 7 && hex.getEnemy() != null)
+        {
+            if (hex.gameObject.GetComponentInChildren<TextMesh>() != null)
+            {
+                hex.gameObject.GetComponentInChildren<TextMesh>().text = hex.getEnemy().getHp().ToString();
+            }
+            
+        }
+    }
+}
