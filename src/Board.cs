@@ -1,4 +1,5 @@
 using Assets.Scripts.Framework.Services.AudioService;
+using Dictionary = Assets.Scripts.Framework.Services.AudioService.Dictionary;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -21,7 +21,8 @@ public class Controller : MonoBehaviour
     private bool isGamePlayable = true;
 	void Awake()
 	{
-		Game.Instance().sendEvent("start");
+		Game.Instance().sendEvent("start", 0, 0, 0, 0, 0);
+		startTime = Time.time;
 		isGamePlayable = true;
 	}
     public void Init(Board b)

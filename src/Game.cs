@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Framework.Services.AudioService;
-using Assets.Scripts.Framework.Services.GameplayService;
 using UnityEngine;
-using UnityEngine.Experimental.Director;
-using UnityEngine.Rendering;
 
 public class Game : MonoBehaviour
 {
@@ -88,7 +85,7 @@ public class Game : MonoBehaviour
         Locator.GetAnalytics().TrackEvent("game", parameters);
     }
 
-    public void sendChestEvent()
+    public static void sendChestEvent()
     {
         Dictionary<string, string> parameters = new Dictionary<string, string>
         {

@@ -17,7 +17,7 @@ public class MainMenu : MonoBehaviour
         GameObject popup = PopupManager.CreatePopup(null, null, null, null);
         if (PlayerPrefs.GetInt(PreferencesKeys.COIN_COUNT.ToString(), 0) >= 500)
         {
-            Game.Instance().sendChestEvent();
+            Game.sendChestEvent();
             Assets.Scripts.Framework.Services.AudioService.AudioProvider.Instance.PlayEffect(Assets.Scripts.Framework.Services.AudioService.Dictionary.Effect.OPEN_CHEST, false);
             PlayerPrefs.SetInt(PreferencesKeys.COIN_COUNT.ToString(), PlayerPrefs.GetInt(PreferencesKeys.COIN_COUNT.ToString(), 0)-500);
             int rnd = Random.Range(0, 3);

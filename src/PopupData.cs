@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Assets.Scripts.Framework.Services.AudioService;
+using Dictionary = Assets.Scripts.Framework.Services.AudioService.Dictionary;
 
 /// <summary>
 /// Drops its content in from above the screen on Start and, when the button is clicked, slides it

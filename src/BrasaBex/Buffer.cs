@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using BrasaBex.Lib.File;
+using Assets.Script.Framework.Util.File;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Security.Cryptography;

@@ -13,7 +13,7 @@ namespace BrasaBex
 		/// Static, so this store is shared by every instance and created when the class is first
 		/// used.
 		/// </summary>
-		private static BrasaBex.Lib.File.DictionaryFile m_storage = new BrasaBex.Lib.File.DictionaryFile("brasabex_store", string.Empty, string.Empty);
+		private static Assets.Script.Framework.Util.DictionaryFile m_storage = new Assets.Script.Framework.Util.DictionaryFile("brasabex_store", string.Empty, string.Empty);
 
 		private const String FILENAME = "brasabex_store";
 		private const String BUFFER_FILENAME = "brasabex_buffer";

@@ -26,13 +26,31 @@ namespace Assets.Script.Framework.Util
             using (var rng = new RNGCryptoServiceProvider())
             {
                 var result = new StringBuilder();
+                // A byte at or above the largest multiple of the set's size is drawn again, so
+                // every allowed character is equally likely.
+                var unbiasedLimit = byteSize - (byteSize % allowedCharSet.Length);
+                var buffer = new byte[1];
+                while (result.Length < length)
+                {
+                    rng.GetBytes(buffer);
+                    if (buffer[0] < unbiasedLimit)
+                    {
+                        result.Append(allowedCharSet[buffer[0] % allowedCharSet.Length]);
+                    }
+                }
                 return result.ToString();
             }
         }
 
 		public static int getUniqueId()
 		{
-            var n = 0;
+            var bytes = new byte[4];
+            using (var rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(bytes);
+            }
+            // The sign bit is cleared, since Math.Abs throws on int.MinValue.
+            var n = BitConverter.ToInt32(bytes, 0) & int.MaxValue;
             return Math.Abs(n);
 		}
 	}

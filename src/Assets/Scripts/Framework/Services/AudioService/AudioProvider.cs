@@ -32,8 +32,8 @@ namespace Assets.Scripts.Framework.Services.AudioService
 			sfx.Destroy ();
 		}
 
-        public void PlayEffect(Effect effect, bool loop = false) {
-            sfx.PlayEffect(effect, loop);
+        public void PlayEffect(Effect effect, bool isLoop = false) {
+            sfx.PlayEffect(effect, isLoop);
         }
 
         /// <summary>

@@ -1,0 +1,5 @@
+public interface User
+{
+    string GetUserID();
+    string GetIDFA();
+}

@@ -1,0 +1,8 @@
+namespace BrasaBex
+{
+	public enum Mode
+	{
+		DEBUG,
+		PROD
+	}
+}

@@ -1,0 +1,4 @@
+public interface ResourceCache
+{
+    T GetResource<T>(string resourcePath) where T : UnityEngine.Object;
+}
