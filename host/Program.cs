@@ -32,7 +32,7 @@ public static class Program
 
         Application.LoadLevel(0);
         RunUntilIdle();
-        Console.WriteLine(Screenshot());
+        Show();
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -55,12 +55,21 @@ public static class Program
             {
                 Console.WriteLine("error: " + e.Message);
             }
-            Console.WriteLine(Screenshot());
+            Show();
         }
 
         EngineLoop.SendApplicationQuit();
         Console.WriteLine("quit");
         return 0;
+    }
+
+    /// <summary>
+    /// Prints the screen, and marks in the log where it was shown.
+    /// </summary>
+    private static void Show()
+    {
+        Console.WriteLine(Screenshot());
+        Console.Error.WriteLine("[screen shown]");
     }
 
     private static void Run(string command)
@@ -115,7 +124,7 @@ public static class Program
             Frame();
             Frame();
         }
-        Console.WriteLine("Before release: " + InfoLine());
+        Console.WriteLine("Before release: " + InfoLine() + "; " + Selection(board));
         Input.SetMouseButton(0, false);
         Frame();
     }
@@ -175,6 +184,37 @@ public static class Program
         return screen.ToString();
     }
 
+    /// <summary>
+    /// What a drag shows on the board: the highlighted hexagons, the lines between them and the
+    /// hexagons shaded as out of reach.
+    /// </summary>
+    private static string Selection(Board board)
+    {
+        List<string> highlighted = new List<string>();
+        int shaded = 0;
+        foreach (List<HexagonComponent> column in board.getHexagonObjects())
+        {
+            foreach (HexagonComponent cell in column)
+            {
+                Hexagon hexagon = cell.getHexagon();
+                if (hexagon == null || !cell.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                if (hexagon.transform.GetChild(1).gameObject.activeSelf)
+                {
+                    highlighted.Add("(" + cell.getPosition().x + "," + cell.getPosition().y + ")");
+                }
+                if (hexagon.GetComponent<SpriteRenderer>().color.a < 1f)
+                {
+                    shaded++;
+                }
+            }
+        }
+        int lines = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.gameObject.name == "Line(Clone)");
+        return "highlighted " + string.Join(" ", highlighted) + "; " + lines + " lines; " + shaded + " shaded";
+    }
+
     private static string Text(ScoreText counter)
     {
         return counter.GetComponent<Text>().text;
@@ -230,7 +270,7 @@ public static class Program
         HexagonType type = hexagon.getType();
         if (type >= HexagonType.Enemy1 && type <= HexagonType.Enemy4)
         {
-            return "E" + ((int)type - 3) + ":" + (hexagon.getEnemy() != null ? hexagon.getEnemy().getHp().ToString() : "?");
+            return "E" + ((int)type - 3) + ":" + hexagon.transform.GetChild(0).GetComponent<TextMesh>().text;
         }
         return new Dictionary<HexagonType, string> {
             { HexagonType.Red, "R" }, { HexagonType.Yellow, "Y" }, { HexagonType.Blue, "B" },

@@ -151,7 +151,11 @@ namespace UnityEngine
             Debug.Log("play " + clip.name + (loop ? " (loop)" : ""));
         }
 
-        public void Stop() { playing = false; }
+        public void Stop()
+        {
+            if (isPlaying) Debug.Log("stop " + clip.name);
+            playing = false;
+        }
 
         public bool isPlaying
         {
