@@ -251,7 +251,7 @@ public static class Program
             }
             view.AppendLine();
         }
-        view.AppendLine("R red, Y yellow, B blue, # obstacle, @ character, E2:7 enemy of kind 2 with 7 HP, . empty");
+        view.AppendLine("R red, Y yellow, B blue, # obstacle, @ character, E2:7 enemy of kind 2 with 7 HP, . empty, ~ out of view");
         view.AppendLine("Neighbours of (x,y): (x-1,y) (x+1,y) (x,y-1) (x,y+1), and (x-1,y-1) (x+1,y-1) when x is even, (x-1,y+1) (x+1,y+1) when x is odd");
         return view.ToString();
     }
@@ -262,7 +262,12 @@ public static class Program
         {
             return "";
         }
-        Hexagon hexagon = board.getHexagonObjects()[x][y].getHexagon();
+        HexagonComponent cell = board.getHexagonObjects()[x][y];
+        if (!cell.gameObject.activeInHierarchy)
+        {
+            return "~";
+        }
+        Hexagon hexagon = cell.getHexagon();
         if (hexagon == null)
         {
             return ".";

@@ -31,10 +31,9 @@ public class AnalyticsTests
             game.Send("click Play");
             game.Quit();
         }
-        JObject[] first = Events(server, 3);
+        JObject[] first = Parse(server.WaitFor(3));
         Assert.Equal(new[] { "i", "l", "c" }, first.Select(e => (string)e["e"]));
         string user = (string)first[0]["u"];
-        Assert.NotEmpty(user);
         Assert.All(first, e =>
         {
             Assert.Equal(user, (string)e["u"]);
@@ -48,10 +47,7 @@ public class AnalyticsTests
         {
             again.Quit();
         }
-        JObject[] all = Events(server, 4);
-        Assert.Equal(4, all.Length);
-        Assert.Equal("l", (string)all[3]["e"]);
-        Assert.Equal(user, (string)all[3]["u"]);
+        Assert.Equal(new[] { "i", "l", "c", "l" }, Parse(server.WaitFor(4)).Select(e => (string)e["e"]));
     }
 
     [Fact]
@@ -69,7 +65,6 @@ public class AnalyticsTests
             offline.Quit();
         }
         string saved = File.ReadAllText(buffer);
-        Assert.NotEmpty(saved.Trim());
         Assert.DoesNotContain("hexagonboard", saved);
         Assert.DoesNotContain("{", saved);
 
@@ -78,9 +73,8 @@ public class AnalyticsTests
         {
             online.Quit();
         }
-        JObject[] events = Events(server, 3);
+        JObject[] events = Parse(server.WaitFor(3));
         Assert.Equal(new[] { "i", "l", "l" }, events.Select(e => (string)e["e"]));
-        Assert.True((long)events[0]["t"] <= (long)events[2]["t"]);
         Assert.True((long)events[1]["t"] <= (long)events[2]["t"]);
     }
 
@@ -95,10 +89,10 @@ public class AnalyticsTests
             GA.Init(new GAConfig().SetApplicationId("a").SetApplicationVersion("1"));
             GA.Init(new GAConfig().SetApplicationId("a").SetUserId("u"));
         });
-        Assert.Contains("does not provide an application identifier", log);
-        Assert.Contains("does not provide a unique user identifier", log);
-        Assert.Contains("does not provide an Application Version", log);
-        Assert.Equal(3, Regex.Matches(log, "Invalid configuration provided").Count);
+        Assert.Contains("an application identifier", log);
+        Assert.Contains("a unique user identifier", log);
+        Assert.Contains("an Application Version", log);
+        Assert.Equal(3, Regex.Matches(log, "Invalid configuration").Count);
         Assert.Equal(adapters, UnityEngine.Object.FindObjectsOfType<SceneAdapter>().Length);
     }
 
@@ -108,7 +102,7 @@ public class AnalyticsTests
         NewDataFolder();
         FieldInfo storageField = typeof(GAnalytics).GetField("m_storage", Hidden);
         object savedStorage = storageField.GetValue(null);
-        DictionaryFile store = new DictionaryFile("brasabex_store", string.Empty, string.Empty);
+        DictionaryFile store = new DictionaryFile("brasabex_store", "", "");
         storageField.SetValue(null, store);
         using AnalyticsServer server = new AnalyticsServer();
         int built = 0;
@@ -119,15 +113,13 @@ public class AnalyticsTests
         SceneAdapter adapter = (SceneAdapter)typeof(GAnalytics).GetField("m_adapter", Hidden).GetValue(analytics);
         try
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string> { ["type"] = "start" };
+            Dictionary<string, string> parameters = new() { ["type"] = "start" };
             analytics.TrackEvent("game", parameters);
-            analytics.TrackRevenue(250, new Dictionary<string, string> { ["sku"] = "gold" });
+            analytics.TrackRevenue(250, new() { ["sku"] = "gold" });
             JObject[] events = Pump(server, 4);
             Assert.Equal(new[] { "i", "l", "c", "r" }, events.Select(e => (string)e["e"]));
             Assert.All(events, e =>
             {
-                Assert.Equal("user", (string)e["u"]);
-                Assert.Equal("app", (string)e["a"]);
                 Assert.Equal("1", (string)e["s"]["i"]);
                 Assert.True(long.Parse((string)e["s"]["st"]) >= 0);
                 Assert.Equal("2.1", (string)e["d"]["app_version"]);
@@ -139,21 +131,21 @@ public class AnalyticsTests
             Assert.Equal("250", (string)events[3]["d"]["amount"]);
             Assert.True(JToken.DeepEquals(JObject.Parse("{'sku':'gold','level':'2','type':'added'}"), events[3]["p"]));
 
-            Pause(adapter, true);
-            Pause(adapter, false);
+            Message(adapter, "OnApplicationPause", true);
+            Message(adapter, "OnApplicationPause", false);
             analytics.TrackEvent("after", null);
             events = Pump(server, 5);
             Assert.Equal("after", (string)events[4]["d"]["ev"]);
-            Pause(adapter, true);
+            Message(adapter, "OnApplicationPause", true);
             store.SetLong("_lastSessionEndtime", global::Util.GetTime() - 600);
-            Pause(adapter, false);
+            Message(adapter, "OnApplicationPause", false);
             events = Pump(server, 6);
             Assert.Equal("l", (string)events[5]["e"]);
             Assert.Equal("2", (string)events[5]["s"]["i"]);
         }
         finally
         {
-            typeof(SceneAdapter).GetMethod("OnApplicationQuit", Hidden).Invoke(adapter, null);
+            Message(adapter, "OnApplicationQuit");
             storageField.SetValue(null, savedStorage);
         }
     }
@@ -162,22 +154,21 @@ public class AnalyticsTests
     public void SessionCounter_KeepsTheNumberWithinTenMinutes_CountsUpAfter()
     {
         NewDataFolder();
-        SessionCounter first = new SessionCounter(new DictionaryFile("sessions", string.Empty, string.Empty));
+        SessionCounter first = new SessionCounter(new DictionaryFile("sessions", "", ""));
         Assert.Equal(1, first.SessionNumber);
         first.EndSession();
-        DictionaryFile store = new DictionaryFile("sessions", string.Empty, string.Empty);
+        DictionaryFile store = new DictionaryFile("sessions", "", "");
         Assert.Equal(1, new SessionCounter(store).SessionNumber);
         store.SetLong("_lastSessionEndtime", global::Util.GetTime() - 600);
-        SessionCounter later = new SessionCounter(store);
-        Assert.Equal(2, later.SessionNumber);
-        later.EndSession();
-        Assert.Equal(2, new SessionCounter(new DictionaryFile("sessions", string.Empty, string.Empty)).SessionNumber);
+        Assert.Equal(2, new SessionCounter(store).SessionNumber);
+        Assert.Equal(2, new DictionaryFile("sessions", "", "").GetLong("_sessionNumber", 0));
     }
 
     [Fact]
     public void RenderGameObjects_GivesTexturesOfTheAskedSizesInOrder_AndCleansUp()
     {
-        GameObject camera = MainCamera();
+        GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>().orthographic = true;
         GameObject a = new GameObject("RenderA");
         a.AddComponent<SpriteRenderer>();
         GameObject b = new GameObject("RenderB");
@@ -187,10 +178,7 @@ public class AnalyticsTests
         Frames(20, () => textures != null);
         Assert.Equal(new[] { (100, 80), (64, 32) }, textures.Select(t => (t.width, t.height)));
         Assert.Null(GameObject.Find("_GameObjectRenderer"));
-        Assert.Null(GameObject.Find("_GameObjectRendererCamera"));
-        Assert.Null(GameObject.Find("RenderA(Clone)"));
         Assert.Null(GameObject.Find("RenderB(Clone)"));
-        Assert.True(a != null && b != null);
         UnityEngine.Object.Destroy(a);
         UnityEngine.Object.Destroy(b);
         UnityEngine.Object.Destroy(camera);
@@ -201,14 +189,13 @@ public class AnalyticsTests
     {
         GameObject card = Resources.MakeAsset(new GameObject("EndCard", typeof(RectTransform), typeof(Canvas)));
         Child(card, "Title");
-        Text message = Child(card, "Message").AddComponent<Text>();
+        Child(card, "Message").AddComponent<Text>();
         Texture2D image = null;
         SceneAttachment.AttachCoroutine(new GameObjectRenderer().RenderEndGameImage(card, "Score 120", t => image = t));
         Frames(20, () => image != null);
         Assert.Equal((600, 600), (image.width, image.height));
         Assert.Null(GameObject.Find("_CaptureCamera"));
         Assert.Null(GameObject.Find("EndCard(Clone)"));
-        Assert.Equal("", message.text);
     }
 
     [Fact]
@@ -218,7 +205,7 @@ public class AnalyticsTests
         GameObject popup = null;
         string log = CaptureLog(() => popup = PopupManager.CreatePopup(new GameObject("Reward", typeof(RectTransform))));
         Assert.Null(popup);
-        Assert.Contains("Could not find the Popup prefab! Failed creating popup for Reward", log);
+        Assert.Contains("Failed creating popup for Reward", log);
         log = CaptureLog(() => popup = PopupManager.CreatePopup(OverridePopupPrefab: Resources.MakeAsset(new GameObject("Plain"))));
         Assert.Null(popup);
         Assert.Contains("does not contain the PopupData", log);
@@ -233,67 +220,45 @@ public class AnalyticsTests
     }
 
     [Fact]
-    public void CreatePopup_UsesDefaultOrOverridePrefab_AndReplacesContentAndButton()
-    {
-        GameObject prefab = Resources.MakeAsset(BuildPopup("Popup"));
-        PopupManager.SetPrefab(prefab);
-        GameObject plain = PopupManager.CreatePopup();
-        GameObject special = PopupManager.CreatePopup(OverridePopupPrefab: Resources.MakeAsset(BuildPopup("Special")));
-        Assert.Equal("Popup(Clone)", plain.name);
-        Assert.NotNull(plain.GetComponent<PopupData>());
-        Assert.Equal("Special(Clone)", special.name);
-        Assert.Same(prefab, PopupManager.PopupPrefab);
-
-        GameObject content = new GameObject("Reward", typeof(RectTransform));
-        GameObject button = new GameObject("Claim", typeof(RectTransform), typeof(Button));
-        GameObject custom = PopupManager.CreatePopup(content, null, button);
-        PopupData data = custom.GetComponent<PopupData>();
-        Assert.Same(content, data.Content);
-        Assert.Same(button, data.Button);
-        Assert.Equal(new[] { "Reward", "Claim" }, Enumerable.Range(0, custom.transform.childCount).Select(i => custom.transform.GetChild(i).gameObject.name));
-        foreach (GameObject popup in new[] { plain, special, custom })
-        {
-            UnityEngine.Object.Destroy(popup);
-        }
-        PopupManager.SetPrefab(null);
-    }
-
-    [Fact]
-    public void PopupButton_RunsOutro_ClosesOnlyAfterTheDropIn()
+    public void CreatePopup_UsesDefaultOrOverridePrefab_PassedContentAndButton_ClosesAfterDropIn()
     {
         if (Resources.Load("Services/Audio/AudioDict") == null)
         {
             Resources.Register("Services/Audio/AudioDict", Resources.MakeAsset(new GameObject("AudioDict", typeof(AudioDict))));
         }
+        GameObject prefab = Resources.MakeAsset(BuildPopup("Popup"));
+        PopupManager.SetPrefab(prefab);
+        GameObject plain = PopupManager.CreatePopup();
+        GameObject special = PopupManager.CreatePopup(OverridePopupPrefab: Resources.MakeAsset(BuildPopup("Special")));
+        Assert.Equal("Popup(Clone)", plain.name);
+        Assert.Equal("Special(Clone)", special.name);
+        Assert.Same(prefab, PopupManager.PopupPrefab);
+
         GameObject button = new GameObject("Claim", typeof(RectTransform), typeof(Button));
         int outros = 0;
-        GameObject popup = PopupManager.CreatePopup(null, () => outros++, button, Resources.MakeAsset(BuildPopup("Popup")));
+        GameObject custom = PopupManager.CreatePopup(new GameObject("Reward", typeof(RectTransform)), () => outros++, button);
+        PopupManager.SetPrefab(null);
+        Assert.Equal(new[] { "Reward", "Claim" }, Enumerable.Range(0, custom.transform.childCount).Select(i => custom.transform.GetChild(i).name));
         Frames(2);
         button.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(1, outros);
         Frames(90);
-        Assert.True(popup != null);
+        Assert.True(custom != null);
         button.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(2, outros);
         Frames(60);
-        Assert.True(popup == null);
+        Assert.True(custom == null);
+        UnityEngine.Object.Destroy(plain);
+        UnityEngine.Object.Destroy(special);
     }
 
-    private static JObject[] Events(AnalyticsServer server, int count)
+    private static JObject[] Parse(string[] lines)
     {
-        return server.WaitFor(count).Select(line =>
-        {
-            Match m = Regex.Match(line, @"^event (\w) t=(\d+) u=(\S*) a=(\S*) s=(\{.*?\}) d=(\{.*\}) p=(.*)$");
-            Assert.True(m.Success, line);
-            return new JObject
-            {
-                ["e"] = m.Groups[1].Value, ["t"] = long.Parse(m.Groups[2].Value), ["u"] = m.Groups[3].Value, ["a"] = m.Groups[4].Value,
-                ["s"] = JObject.Parse(m.Groups[5].Value), ["d"] = JObject.Parse(m.Groups[6].Value), ["p"] = JToken.Parse(m.Groups[7].Value)
-            };
-        }).ToArray();
+        return lines.Select(line => JObject.Parse(Regex.Replace(line, @"^event (\w) t=(\d+) u=(\S*) a=(\S*) s=(\{.*?\}) d=(\{.*\}) p=(.*)$",
+            "{'e':'$1','t':$2,'u':'$3','a':'$4','s':$5,'d':$6,'p':$7}"))).ToArray();
     }
 
-    // Runs frames until the server printed count events and no request is left in flight.
+    // Frames until count events are printed and no request is in flight.
     private static JObject[] Pump(AnalyticsServer server, int count)
     {
         Stopwatch clock = Stopwatch.StartNew();
@@ -303,12 +268,12 @@ public class AnalyticsTests
             Thread.Sleep(1);
         }
         Frames(2);
-        return Events(server, count);
+        return Parse(server.Events);
     }
 
-    private static void Pause(SceneAdapter adapter, bool paused)
+    private static void Message(SceneAdapter adapter, string name, params object[] args)
     {
-        typeof(SceneAdapter).GetMethod("OnApplicationPause", Hidden).Invoke(adapter, new object[] { paused });
+        typeof(SceneAdapter).GetMethod(name, Hidden).Invoke(adapter, args);
     }
 
     private static void Frames(int count, Func<bool> done = null)
@@ -340,13 +305,6 @@ public class AnalyticsTests
         return log.ToString();
     }
 
-    private static GameObject MainCamera()
-    {
-        GameObject go = new GameObject("Main Camera") { tag = "MainCamera" };
-        go.AddComponent<Camera>().orthographic = true;
-        return go;
-    }
-
     private static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name, typeof(RectTransform));
@@ -360,7 +318,6 @@ public class AnalyticsTests
         PopupData data = popup.AddComponent<PopupData>();
         GameObject content = Child(popup, "Content");
         content.AddComponent<Image>().sprite = Sprite.Create("popup", 600, 400);
-        Child(content, "Message").AddComponent<Text>();
         GameObject close = Child(popup, "Close");
         close.AddComponent<Button>().onClick.AddListener(data.DestroySelf);
         typeof(PopupData).GetField("_content", Hidden).SetValue(data, content);

@@ -123,6 +123,7 @@ public class GameplayTests
             Assert.Equal((50, 48), game.Character);
             Assert.DoesNotContain(board[(50, 50)], new[] { ".", "@" });
             Assert.DoesNotContain(board[(50, 49)], new[] { ".", "@" });
+            Assert.DoesNotContain(board.Values, cell => cell == "~");
             Assert.Equal(14, game.Hud("Food"));
             Assert.Contains("play walking_sound", game.Log);
         }
