@@ -222,10 +222,7 @@ public class AnalyticsTests
     [Fact]
     public void CreatePopup_UsesDefaultOrOverridePrefab_PassedContentAndButton_ClosesAfterDropIn()
     {
-        if (Resources.Load("Services/Audio/AudioDict") == null)
-        {
-            Resources.Register("Services/Audio/AudioDict", Resources.MakeAsset(new GameObject("AudioDict", typeof(AudioDict))));
-        }
+        ServiceTests.Audio();
         GameObject prefab = Resources.MakeAsset(BuildPopup("Popup"));
         PopupManager.SetPrefab(prefab);
         GameObject plain = PopupManager.CreatePopup();

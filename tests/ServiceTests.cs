@@ -29,7 +29,7 @@ public class ServiceTests
         return dir;
     }
 
-    private static AudioProvider Audio()
+    internal static AudioProvider Audio()
     {
         if (Resources.Load("Services/Audio/AudioDict") == null)
         {
