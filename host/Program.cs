@@ -15,6 +15,9 @@ public static class Program
 {
     private const int FrameCap = 60 * 60;
     private const int BoardRadius = 5;
+    private static readonly Dictionary<HexagonType, string> Letters = new Dictionary<HexagonType, string> {
+        { HexagonType.Red, "R" }, { HexagonType.Yellow, "Y" }, { HexagonType.Blue, "B" },
+        { HexagonType.Obstacle, "#" }, { HexagonType.White, "@" } };
 
     public static int Main(string[] args)
     {
@@ -277,8 +280,6 @@ public static class Program
         {
             return "E" + ((int)type - 3) + ":" + hexagon.transform.GetChild(0).GetComponent<TextMesh>().text;
         }
-        return new Dictionary<HexagonType, string> {
-            { HexagonType.Red, "R" }, { HexagonType.Yellow, "Y" }, { HexagonType.Blue, "B" },
-            { HexagonType.Obstacle, "#" }, { HexagonType.White, "@" } }[type];
+        return Letters[type];
     }
 }
