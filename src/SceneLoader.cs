@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// Switches scenes through the "LoadingScreen" scene, driven by a coroutine on a helper object that
 /// survives scene loads.
 /// </summary>
-public class SceneLoader {
+public class SceneLoader : MonoBehaviour {
 
     static GameObject tempObj;
 	public static void LoadScene(string sceneName)
@@ -20,7 +20,7 @@ public class SceneLoader {
         }
 		tempObj = new GameObject();
         GameObject.DontDestroyOnLoad(tempObj);
-		tempObj.AddComponent<MonoBehaviour>().StartCoroutine(LoadNextScene(sceneName));
+		tempObj.AddComponent<SceneLoader>().StartCoroutine(LoadNextScene(sceneName));
 	}
 
     public static IEnumerator LoadNextScene(string sceneToLoad)

@@ -271,6 +271,11 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
         {
+            if (type == typeof(MonoBehaviour))
+            {
+                Debug.LogError("AddComponent: MonoBehaviour itself cannot be added; add a class derived from it.");
+                return null;
+            }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
