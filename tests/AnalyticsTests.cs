@@ -131,17 +131,18 @@ public class AnalyticsTests
             Assert.Equal("250", (string)events[3]["d"]["amount"]);
             Assert.True(JToken.DeepEquals(JObject.Parse("{'sku':'gold','level':'2','type':'added'}"), events[3]["p"]));
 
+            analytics.TrackEvent("during", null); // still in flight when the app pauses: sent once
             Message(adapter, "OnApplicationPause", true);
             Message(adapter, "OnApplicationPause", false);
             analytics.TrackEvent("after", null);
-            events = Pump(server, 5);
-            Assert.Equal("after", (string)events[4]["d"]["ev"]);
+            events = Pump(server, 6);
+            Assert.Equal(new[] { "during", "after" }, events.Skip(4).Select(e => (string)e["d"]["ev"]));
             Message(adapter, "OnApplicationPause", true);
             store.SetLong("_lastSessionEndtime", global::Util.GetTime() - 600);
             Message(adapter, "OnApplicationPause", false);
-            events = Pump(server, 6);
-            Assert.Equal("l", (string)events[5]["e"]);
-            Assert.Equal("2", (string)events[5]["s"]["i"]);
+            events = Pump(server, 7);
+            Assert.Equal("l", (string)events[6]["e"]);
+            Assert.Equal("2", (string)events[6]["s"]["i"]);
         }
         finally
         {

@@ -154,21 +154,22 @@ namespace BrasaBex
 		}
 
 		/// <summary>
-		/// Raises the application pause event. Kills session and buffer on pause, restart it on unpause
+		/// Raises the application pause event. Kills session and saves buffer on pause, restart session and kick buffer on unpause
 		/// </summary>
 		/// <param name="pauseState">If set to <c>true</c> pause state.</param>
 		private void OnApplicationPause(bool pauseState)
 		{
-			// Pause ends the session, then saves and drops the buffer. Resume rebuilds the buffer
-			// from the file and starts a new session.
+			// Pause ends the session, then saves the buffer, which stays live: a request in flight
+			// finishes on it, so no second buffer sends its events again. Resume kicks the buffer
+			// and starts a new session.
 			if(pauseState == true)
 			{
 				KillSession();
-				KillBuffer();
+				m_buffer.Persist();
 			}
 			else
 			{
-				InitBuffer();
+				m_buffer.KickQueue();
 				InitSession();
 			}
 		}
