@@ -254,14 +254,9 @@ public class Controller : MonoBehaviour
                     LeanTween.delayedCall(0.6f, () =>
                     {
                         board.fillHexagons();
-                        if (isGameOver())
+                        if (isGamePlayable && isGameOver())
                         {
                             isGamePlayable = false;
-                            if (board.getPlayer().getScore() > PlayerPrefs.GetInt(PreferencesKeys.HIGHSCORE.ToString(), 0))
-                            {
-                                PlayerPrefs.SetInt(PreferencesKeys.HIGHSCORE.ToString(), board.getPlayer().getScore());
-                            }
-
                         }
                     });
 
@@ -329,6 +324,12 @@ public class Controller : MonoBehaviour
             {
                 attackToPlayer(hc, list, i + 1);
             });
+        }
+        else if (isGamePlayable && isGameOver())
+        {
+            // The enemy turn ends here; with three or more enemies that is after merge's game-over
+            // check, so the check runs again.
+            isGamePlayable = false;
         }
     }
 
@@ -501,7 +502,7 @@ public class Controller : MonoBehaviour
         {
             for (int y = y1; y < y2; y++)
             {
-                if (x - x1 < (focusRange) || x - x1 > (focusRange * 3) || y - y1 < (focusRange) || y - y1 > (focusRange * 3))
+                if (x < charHexagon.getPosition().x - focusRange || x > charHexagon.getPosition().x + focusRange || y < charHexagon.getPosition().y - focusRange || y > charHexagon.getPosition().y + focusRange)
                 {
                     hexagons[x][y].gameObject.SetActive(false);
                 }
@@ -525,6 +526,10 @@ public class Controller : MonoBehaviour
             PlayerPrefs.SetInt(PreferencesKeys.LAST_GAME_DISTANCE_MOVED.ToString(), distanceTravelled);
             PlayerPrefs.SetInt(PreferencesKeys.LAST_GAME_ENEMIES_KILLED.ToString(), Game.Instance().getEnemyCount());
             PlayerPrefs.SetInt(PreferencesKeys.LAST_GAME_SCORE.ToString(), board.getPlayer().getScore());
+            if (board.getPlayer().getScore() > PlayerPrefs.GetInt(PreferencesKeys.HIGHSCORE.ToString(), 0))
+            {
+                PlayerPrefs.SetInt(PreferencesKeys.HIGHSCORE.ToString(), board.getPlayer().getScore());
+            }
 			Game.Instance().sendEvent("gameover", (int)(endTime - startTime), Game.Instance().getEnemyCount(), distanceTravelled, board.getPlayer().getCoin(), board.getPlayer().getScore());
             UIManager.Instance().GameOverPanel.SetActive(true);
             return true;

@@ -74,6 +74,7 @@ public class Enemy
         {
             CombatController.ShowFloatingText(target.gameObject, dmg,false);
             CombatController.ShowAnimation(target.gameObject, 0);
+            UIManager.Instance().HP.Set(p.getHp());
         }
         else
         {

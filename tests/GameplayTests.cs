@@ -15,9 +15,9 @@ public class GameplayTests
 {
     private const string NoTutorial = "TUTORIAL=1";
 
-    private static HostSession Game(string prefs = NoTutorial, string endpoint = null)
+    private static HostSession Game(string prefs = NoTutorial, string endpoint = null, int seed = 5)
     {
-        HostSession game = new HostSession(5, prefs, endpoint);
+        HostSession game = new HostSession(seed, prefs, endpoint);
         game.Send("click Play");
         return game;
     }
@@ -127,6 +127,65 @@ public class GameplayTests
             Assert.Equal(14, game.Hud("Food"));
             Assert.Contains("play walking_sound", game.Log);
         }
+        // Down to the board's low edge, where the focus area still shows every cell around the character.
+        using (HostSession game = Game(NoTutorial + " HEAL_BONUS=40 RANGE_ATTACK_BONUS=20"))
+        {
+            for (int turn = 0; turn < 60 && game.Character.y >= 10; turn++)
+            {
+                game.Send("drag " + string.Join(" ", Walk(game).Select(c => c.x + "," + c.y)));
+            }
+            Assert.True(game.Character.y < 10);
+            Assert.DoesNotContain(game.Board().Values, cell => cell == "~");
+        }
+    }
+
+    /// <summary>
+    /// The next drag of a walk down the board: along yellow onto an enemy when it can, else along
+    /// one colour to the lowest cell away from enemies, and to blue when HP is low.
+    /// </summary>
+    private static List<(int x, int y)> Walk(HostSession game)
+    {
+        Dictionary<(int, int), string> board = game.Board();
+        bool hurt = game.Hud("HP") < 20;
+        (int, int) bestScore = (int.MaxValue, 0);
+        List<(int x, int y)> best = null;
+        bool Enemy((int, int) cell, string kind = "E") => board.GetValueOrDefault(cell, "").StartsWith(kind);
+        void Consider((int, int) score, List<(int x, int y)> path)
+        {
+            if (score.CompareTo(bestScore) < 0)
+            {
+                bestScore = score;
+                best = path.ToList();
+            }
+        }
+        void Extend(List<(int x, int y)> path, string colour)
+        {
+            (int x, int y) end = path[^1];
+            (int, int)[] near = HostSession.Neighbours(end);
+            if (path.Count > 1)
+            {
+                int danger = near.Count(n => Enemy(n)) + near.SelectMany(HostSession.Neighbours).Except(near).Count(n => Enemy(n, "E2"));
+                Consider((danger * 6 + end.y + (hurt && colour != "B" ? 40 : 0), -path.Count), path);
+            }
+            foreach ((int, int) next in near.Where(n => path.Count < 10 && !path.Contains(n)))
+            {
+                if (colour == "Y" && Enemy(next) && path.Count >= 2)
+                {
+                    Consider((-1000, 0), path.Append(next).ToList());
+                }
+                else if (board.GetValueOrDefault(next) == colour)
+                {
+                    path.Add(next);
+                    Extend(path, colour);
+                    path.RemoveAt(path.Count - 1);
+                }
+            }
+        }
+        foreach (string colour in new[] { "R", "Y", "B" })
+        {
+            Extend(new List<(int x, int y)> { game.Character }, colour);
+        }
+        return best;
     }
 
     [Fact]
@@ -188,6 +247,13 @@ public class GameplayTests
             game.Send("drag 50,50 51,49 52,49 53,48");
             Assert.Single(EnemyDamages(game));
             Assert.Contains("play arrow_shoot", game.Log);
+        }
+        using (HostSession game = Game(seed: 26))
+        {
+            // Two adjacent enemies: the second hits after the turn's HUD update, and the HUD shows it.
+            game.Send("drag 50,50 50,49 50,48");
+            Assert.Equal(2, EnemyDamages(game).Length);
+            Assert.Equal(40 - EnemyDamages(game).Sum(), game.Hud("HP"));
         }
     }
 
