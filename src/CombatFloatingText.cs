@@ -19,12 +19,12 @@ public class CombatFloatingText : MonoBehaviour
         gameObject.GetComponent<TextMesh>().text = s + val;
 
         LeanTween.delayedCall(0.5f,()=>{
-            LeanTween.alpha(gameObject, 0f, 0.5f);
+            LeanTween.alpha(gameObject, 0f, 0.5f).setOnComplete(()=>
+            {
+                DestroyImmediate(gameObject);
+            });
         });
         
-        LeanTween.moveLocalY(gameObject, gameObject.transform.localPosition.y + 0.2f, 0.5f).setOnComplete(()=>
-        {
-            DestroyImmediate(gameObject);
-        });
+        LeanTween.moveLocalY(gameObject, gameObject.transform.localPosition.y + 0.2f, 0.5f);
     }
 }

@@ -46,6 +46,10 @@ public class LocalFileReader
 
 	public void Close()
 	{
-		m_reader.Close();
+		// Null when opening the file threw; the finalizer still calls this.
+		if (m_reader != null)
+		{
+			m_reader.Close();
+		}
 	}
 }

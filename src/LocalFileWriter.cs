@@ -26,6 +26,10 @@ public class LocalFileWriter
 	
 	public void Close()
 	{
-		m_writer.Close();
+		// Null when creating the file threw; the finalizer still calls this.
+		if (m_writer != null)
+		{
+			m_writer.Close();
+		}
 	}
 }

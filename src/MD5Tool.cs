@@ -11,6 +11,7 @@ public class MD5Tool
         // same hash.
         byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
 		byte[] hash = md5.ComputeHash(inputBytes);
+		md5.Dispose();
 
 		StringBuilder sb = new StringBuilder();
 		for (int i = 0; i < hash.Length; i++)

@@ -92,6 +92,7 @@ public class PopupManager : MonoBehaviour {
 		if(pd == null)
 		{
 			Debug.LogError("[Popup] ERROR: Popup prefab '" + toPopup.name + "' does not contain the PopupData component! Add it to use it as a popup. Failed creating popup for " + (content != null ? content.name : "null"));
+			Destroy(toPopup);
 			return null; // safety return
 		}
 

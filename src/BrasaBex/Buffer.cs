@@ -85,9 +85,10 @@ namespace BrasaBex
 
 		private void LoadFromFile()
 		{
+			EncryptedLocalReader reader = null;
 			try
 			{
-				EncryptedLocalReader reader = new EncryptedLocalReader(m_filename, encryptionkey, encryptioniv);
+				reader = new EncryptedLocalReader(m_filename, encryptionkey, encryptioniv);
 				String line = reader.ReadLine();
 				// One JSON event per line. A read or parse error stops loading but keeps the
 				// events already read.
@@ -97,12 +98,17 @@ namespace BrasaBex
 					m_buffer.Add(anEvent);
 					line = reader.ReadLine();
 				}
-
-				reader.Close();
 			}
 			catch(Exception e)
 			{
 				Debug.LogError("[GA, Buffer] Failed to load from buffer: " + e);
+			}
+			finally
+			{
+				if(reader != null)
+				{
+					reader.Close();
+				}
 			}
 		}
 
