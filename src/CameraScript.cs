@@ -7,7 +7,7 @@ public class CameraScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        cloud = Instantiate(cloudsPrefab, transform.position, Quaternion.identity) as GameObject;
+        cloud = Instantiate(cloudsPrefab, transform.position, Quaternion.identity);
 	}
 	
 	// Update is called once per frame

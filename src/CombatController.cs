@@ -7,7 +7,7 @@ public class CombatController : MonoBehaviour
     {
         GameObject text =
           Instantiate(Game.Instance().floatingText, new Vector3(temp.transform.position.x, temp.transform.position.y,
-            temp.transform.position.z - 1), Quaternion.identity) as GameObject;
+            temp.transform.position.z - 1), Quaternion.identity);
         text.transform.SetParent(temp.transform.parent);
         text.GetComponent<CombatFloatingText>().SetValue(value, isHeal);
         Debug.Log(value);
@@ -43,7 +43,7 @@ public class CombatController : MonoBehaviour
     public static void RangeAttackAnimation(HexagonComponent target, HexagonComponent source)
     {
         Assets.Scripts.Framework.Services.AudioService.AudioProvider.Instance.PlayEffect(Assets.Scripts.Framework.Services.AudioService.Dictionary.Effect.ARROW_SHOOT, false);
-        GameObject arrow = Instantiate(Game.Instance().arrow, source.transform.position+new Vector3(0,0,-1), Quaternion.identity) as GameObject;
+        GameObject arrow = Instantiate(Game.Instance().arrow, source.transform.position+new Vector3(0,0,-1), Quaternion.identity);
         Vector3 targetvec = target.transform.position;
         Vector3 sourcevec = source.transform.position;
         arrow.transform.localEulerAngles = new Vector3(0,0, Mathf.Atan2(sourcevec.y - targetvec.y,sourcevec.x-targetvec.x) * 180 / Mathf.PI);

@@ -142,7 +142,7 @@ public class Controller : MonoBehaviour
         {
             AudioProvider.Instance.PlayEffect(Effect.WALKING_SOUND, isLoop: false);
         }
-        LeanTween.move(animationObject, selectedHexagons[i+1].getHexagon().gameObject.transform.position, (0.5f/(float)size)).setEase(LeanTweenType.easeOutQuad).setOnComplete(() => {
+        LeanTween.move(animationObject, selectedHexagons[i+1].getHexagon().gameObject.transform.position, (0.5f/size)).setEase(LeanTweenType.easeOutQuad).setOnComplete(() => {
             selectedHexagons[i + 1].getHexagon().setType(HexagonType.White);
             selectedHexagons[i + 1].getHexagon().setComponents();
             charHexagon = selectedHexagons[i+1];
@@ -546,8 +546,8 @@ public class Controller : MonoBehaviour
         Vector3 hc1pos = hc1.transform.position;
         Vector3 hc2pos = hc2.transform.position;
 
-        GameObject line_instance = Instantiate(Game.Instance().line, (hc1pos + hc2pos) / 2f, Quaternion.identity) as GameObject;
-        line_instance.transform.localEulerAngles = new Vector3(0f, 0f, -2f * Mathf.Atan2(hc2pos.y - hc1pos.y, hc2pos.x - hc1pos.x) * 180 / 3.1415927f);
+        GameObject line_instance = Instantiate(Game.Instance().line, (hc1pos + hc2pos) / 2f, Quaternion.identity);
+        line_instance.transform.localEulerAngles = new Vector3(0f, 0f, -2f * Mathf.Atan2(hc2pos.y - hc1pos.y, hc2pos.x - hc1pos.x) * 180 / Mathf.PI);
         lines.Add(line_instance);
     }
 

@@ -101,12 +101,12 @@ public class Hexagon : MonoBehaviour
         }
         hexagonRenderer = new HexagonRenderer(this);
         ShowHighlight(false);
-        if ((int) hType < 4 || hType == HexagonType.White)
+        if (hType < HexagonType.Enemy1 || hType == HexagonType.White)
         {
             ShowText(false);
             this.enemy = null;
         }
-        else if ((int) hType < 8 || (int) hType > 3)
+        else if (hType < HexagonType.White || hType > HexagonType.Obstacle)
         {
             ShowText(true);
         }

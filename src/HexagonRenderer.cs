@@ -24,10 +24,10 @@ class HexagonRenderer
         string spriteName = (int) hex.getType() + "_" + 1;
         rnd.sprite = Resources.Load(spriteName, typeof(Sprite)) as Sprite;
 
-        if ((int) hex.getType() < 4)
+        if (hex.getType() < HexagonType.Enemy1)
         {
             rnd.sortingLayerName = "Hexagon";
-        }else if ((int) hex.getType() < 8)
+        }else if (hex.getType() < HexagonType.White)
         {
             rnd.sortingLayerName = "Enemy";
         }
@@ -41,7 +41,7 @@ class HexagonRenderer
             hex.gameObject.GetComponentInChildren<TextMesh>().text = string.Empty;
         }
 
-        if ((int) hex.getType() >= 4 && (int) hex.getType() <= 7 && hex.getEnemy() != null)
+        if (hex.getType() >= HexagonType.Enemy1 && hex.getType() <= HexagonType.Enemy4 && hex.getEnemy() != null)
         {
             if (hex.gameObject.GetComponentInChildren<TextMesh>() != null)
             {

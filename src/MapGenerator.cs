@@ -57,7 +57,7 @@ public class MapGenerator
                 }
                 else if (grid[x, y].item == ITEM.ENEMY)
                 {
-                    rowHexagonObjects.Add(HexagonComponent.NewHexagonComponent((HexagonType)(grid[x, y].variation + 4), new Vector2(x, y), b.transform));
+                    rowHexagonObjects.Add(HexagonComponent.NewHexagonComponent(HexagonType.Enemy1 + grid[x, y].variation, new Vector2(x, y), b.transform));
                 }
             }
             hexagonObjects.Add(rowHexagonObjects);

@@ -85,7 +85,7 @@ public class PopupManager : MonoBehaviour {
 			toUse = OverridePopupPrefab;
 		}
 
-		GameObject toPopup = Instantiate(toUse) as GameObject;
+		GameObject toPopup = Instantiate(toUse);
 		PopupData pd = toPopup.GetComponent<PopupData>();
 
 		// Returns null when the prefab has no PopupData, so callers must check the result.

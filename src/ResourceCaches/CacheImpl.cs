@@ -24,7 +24,7 @@ namespace ResourceCaches
                 _cache.Add(resourcePath, res);
             }
 
-            return (T) res;
+            return res;
         }
 
         public void Start()

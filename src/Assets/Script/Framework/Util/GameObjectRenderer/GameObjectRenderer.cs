@@ -87,7 +87,7 @@ namespace Assets.Script.Framework.Util.GameObjectRenderer
 
         IEnumerator RenderGameObjectToTexture2D(Camera cam, GameObject go, Rect rect, Action<Texture2D> onComplete)
         {
-            _cloneGameObject = UnityEngine.Object.Instantiate( go, Vector3.zero, Quaternion.identity) as GameObject;
+            _cloneGameObject = UnityEngine.Object.Instantiate( go, Vector3.zero, Quaternion.identity);
             // Centres the clone in a rect-sized area at the top-left of the view. For example, a
             // 100x100 rect with pixelHeight 512 gives the screen point (50, 462).
             var pos = cam.ScreenToWorldPoint(new Vector3((rect.width / 2), cam.pixelHeight - (rect.height / 2)));
