@@ -440,7 +440,6 @@ public class Controller : MonoBehaviour
             if (selectedHexagons[i].getHexagon() != null)
             {
                 selectedHexagons[i].getHexagon().ShowHighlight(b);
-                Vector3 vec = selectedHexagons[i].getHexagon().gameObject.transform.position;
             }
         }
     }
@@ -521,7 +520,7 @@ public class Controller : MonoBehaviour
             Debug.Log("Game over");
             endTime = Time.time;
             AudioProvider.Instance.PlayEffect(Effect.GAME_OVER, isLoop: false);
-            GameObject finishPanel = Instantiate(UIManager.Instance().GameOverPanel);
+            Instantiate(UIManager.Instance().GameOverPanel);
             PlayerPrefs.SetInt(PreferencesKeys.LAST_GAME_COINS_COLLECTED.ToString(), board.getPlayer().getCoin());
             PlayerPrefs.SetInt(PreferencesKeys.LAST_GAME_DISTANCE_MOVED.ToString(), distanceTravelled);
             PlayerPrefs.SetInt(PreferencesKeys.LAST_GAME_ENEMIES_KILLED.ToString(), Game.Instance().getEnemyCount());
