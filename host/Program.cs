@@ -21,10 +21,10 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        int seed = Array.IndexOf(args, "--seed");
-        if (seed >= 0)
+        int seedIndex = Array.IndexOf(args, "--seed");
+        if (seedIndex >= 0)
         {
-            UnityEngine.Random.InitState(int.Parse(args[seed + 1], CultureInfo.InvariantCulture));
+            UnityEngine.Random.InitState(int.Parse(args[seedIndex + 1], CultureInfo.InvariantCulture));
         }
         Application.productName = "HexagonBoard";
         Application.version = "1.0.0";

@@ -56,8 +56,8 @@ public class Board : MonoBehaviour
 
 	public void InitComponents ()
 	{
-		MapGenerator a = new MapGenerator();
-		hexagonObjects = a.generate (rowSize, columnSize, this);
+		MapGenerator generator = new MapGenerator();
+		hexagonObjects = generator.generate (rowSize, columnSize, this);
 
 		// With the 100x100 grid the centre is [50][50]. The fixed red tiles go at columns 49 and
 		// 48, and the enemy at column 47.

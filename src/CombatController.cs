@@ -3,12 +3,12 @@ using UnityEngine;
 
 public class CombatController : MonoBehaviour
 {
-    public static void ShowFloatingText(GameObject temp, int value, bool targetEnemy = true, bool isHeal = false)
+    public static void ShowFloatingText(GameObject target, int value, bool targetEnemy = true, bool isHeal = false)
     {
         GameObject text =
-          Instantiate(Game.Instance().floatingText, new Vector3(temp.transform.position.x, temp.transform.position.y,
-            temp.transform.position.z - 1), Quaternion.identity);
-        text.transform.SetParent(temp.transform.parent);
+          Instantiate(Game.Instance().floatingText, new Vector3(target.transform.position.x, target.transform.position.y,
+            target.transform.position.z - 1), Quaternion.identity);
+        text.transform.SetParent(target.transform.parent);
         text.GetComponent<CombatFloatingText>().SetValue(value, isHeal);
         Debug.Log(value);
     }

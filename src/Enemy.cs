@@ -7,19 +7,19 @@ public class Enemy
 {
     private int hp;
     private int damage;
-    private int damage2;
+    private int maxDamage;
     private int range;
     private int coin;
     private int food;
     private int score;
     private int maxHp;
 
-    public Enemy(int hp,int damage,int damage2,int range,int coin,int food,int score)
+    public Enemy(int hp,int damage,int maxDamage,int range,int coin,int food,int score)
     {
         this.maxHp = hp;
         this.hp = hp;
         this.damage = damage;
-        this.damage2 = damage2;
+        this.maxDamage = maxDamage;
         this.range = range;
         this.coin = coin;
         this.food = food;
@@ -67,7 +67,7 @@ public class Enemy
     
      public void attackToPlayer(Player p,HexagonComponent target,HexagonComponent source)
     {
-        int dmg = Random.Range(damage, damage2);
+        int dmg = Random.Range(damage, maxDamage);
         p.setHp(p.getHp() - dmg);
         Assets.Scripts.Framework.Services.AudioService.AudioProvider.Instance.PlayEffect(Assets.Scripts.Framework.Services.AudioService.Dictionary.Effect.ENEMY_MELEE_ATTACK, false);
         if (range == 1)

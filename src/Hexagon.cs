@@ -145,10 +145,10 @@ public class Hexagon : MonoBehaviour
         GameObject go = Resources.Load<GameObject>("Loot");
         GameObject newLoot = Instantiate(go);
         Transform tr = newLoot.transform;
-        Loot lootImg = tr.GetComponent<Loot>();
+        Loot loot = tr.GetComponent<Loot>();
         Vector2 res = GetRandomPointInCircle(lootRadius);
-        lootImg.finalPosition = res + new Vector2(transform.position.x, transform.position.y);
+        loot.finalPosition = res + new Vector2(transform.position.x, transform.position.y);
         tr.position = transform.position;
-        return lootImg;
+        return loot;
     }
 }

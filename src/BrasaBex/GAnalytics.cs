@@ -65,17 +65,17 @@ namespace BrasaBex
 
 			// Copies the parameters, so payload additions go into the copy and not the caller's
 			// dictionary.
-			Dictionary<string, string> parObjectLowerCase = new Dictionary<string, string>();
+			Dictionary<string, string> parametersCopy = new Dictionary<string, string>();
 
 			if(parameters != null)
 			{
 				foreach(KeyValuePair<string, string> item in parameters)
 				{
-					parObjectLowerCase.Add(item.Key, item.Value);
+					parametersCopy.Add(item.Key, item.Value);
 				}
 			}
 
-			Event evt = GetEvent(EventType.EVENT, parObjectLowerCase, eventType, 0);
+			Event evt = GetEvent(EventType.EVENT, parametersCopy, eventType, 0);
 			SendEvent(evt);
 		}
 
@@ -86,17 +86,17 @@ namespace BrasaBex
 				Debug.Log("[GA] Tracking Revenue.");
 			}
 
-			Dictionary<string, string> parObjectLowerCase = new Dictionary<string, string>();
+			Dictionary<string, string> parametersCopy = new Dictionary<string, string>();
 
 			if(parameters != null)
 			{
 				foreach(KeyValuePair<string, string> item in parameters)
 				{
-					parObjectLowerCase.Add(item.Key, item.Value);
+					parametersCopy.Add(item.Key, item.Value);
 				}
 			}
 
-			Event evt = GetEvent(EventType.REVENUE, parObjectLowerCase, null, amount);
+			Event evt = GetEvent(EventType.REVENUE, parametersCopy, null, amount);
 			SendEvent(evt);
 		}
 

@@ -38,8 +38,8 @@ namespace Assets.Script.Framework.Util.File
             {
                 ICryptoTransform encryptor = _aes.CreateEncryptor();
 
-                byte[] ivRes = Encoding.UTF8.GetBytes(i_value);
-                byte[] result = encryptor.TransformFinalBlock(ivRes, 0, ivRes.Length);
+                byte[] valueBytes = Encoding.UTF8.GetBytes(i_value);
+                byte[] result = encryptor.TransformFinalBlock(valueBytes, 0, valueBytes.Length);
 
                 encypted = Convert.ToBase64String(result);
             }
@@ -58,10 +58,10 @@ namespace Assets.Script.Framework.Util.File
             {
                 ICryptoTransform decryptor = _aes.CreateDecryptor();
 
-                byte[] ivRes = Convert.FromBase64CharArray(i_value.ToCharArray(), 0, i_value.Length);
-                byte[] result2 = decryptor.TransformFinalBlock(ivRes, 0, ivRes.Length);
+                byte[] valueBytes = Convert.FromBase64CharArray(i_value.ToCharArray(), 0, i_value.Length);
+                byte[] result = decryptor.TransformFinalBlock(valueBytes, 0, valueBytes.Length);
 
-                decypted = Encoding.UTF8.GetString(result2);
+                decypted = Encoding.UTF8.GetString(result);
             }
             return decypted;
         }
