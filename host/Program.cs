@@ -1,4 +1,4 @@
-// The start: plays Unity's part for the game. It sets the player settings, loads scene 0, runs the
+// The host: plays Unity's part for the game. It sets the player settings, loads scene 0, runs the
 // frames, takes the player's input as typed commands (one a line) and prints the screen.
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 to 12, played through the host as a player would. Seed 5 gives a known board: around the
+/// The game, played through the host as a player would. Seed 5 gives a known board: around the
 /// character at (50,50), blue (49,49) (49,48) (49,47) lead to an enemy of kind 1 at (50,47), yellow
 /// (49,50) (48,50) to one of kind 3 at (47,49), red (51,49) (52,49) (53,48) to two tiles from an
 /// enemy of kind 2 at (55,48).
