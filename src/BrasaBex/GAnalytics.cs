@@ -238,15 +238,6 @@ namespace BrasaBex
 
 		private void InitBuffer()
 		{
-
-			if(m_buffer != null)
-			{
-				// The old buffer is saved before being replaced, so the new one reloads the same
-				// queue from the file.
-				m_buffer.Persist();
-				m_buffer = null;
-			}
-
 			m_buffer = new Buffer(BUFFER_FILENAME, m_config, m_adapter);
 			// The constructor already tried to send. This has an effect only if no request is in
 			// flight.
